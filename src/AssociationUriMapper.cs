@@ -1,4 +1,5 @@
 using System;
+using System.Web;
 using System.Windows.Navigation;
 
 namespace DP

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
-using System.Windows.Resources;
 using System.IO;
 using System.Xml.Linq;
 using System.Linq;

@@ -57,9 +57,9 @@ namespace DP
                 //Adrese odpovídají protokolu URI - NDEF now elze uri rozeznat od jiného textu
                 if (t == typeof(NdefUriRecord))
                 {
-                    // Each URI record's Uri is appended with no separator, so a tag holding
-                    // several records yields the URIs joined end to end.
-                    NdefSpRecord urirec = new NdefSpRecord(rec);
+                    // Each URI record is read as an NdefUriRecord and its Uri is appended with no
+                    // separator, so a tag holding several records yields the URIs joined end to end.
+                    NdefUriRecord urirec = new NdefUriRecord(rec);
                     //uložení adresy
                     r = r + urirec.Uri;
                 }

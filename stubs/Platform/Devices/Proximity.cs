@@ -1,0 +1,76 @@
+// Stand-in for the phone's NFC device (Windows.Networking.Proximity) and the WinRT buffer it hands
+// over: the phone stand-in's `nfc` command delivers a tag's NDEF message to the subscribers, off the
+// UI thread as the phone does.
+using System;
+using System.Collections.Generic;
+using Windows.Storage.Streams;
+
+namespace Windows.Networking.Proximity
+{
+    public delegate void MessageReceivedHandler(ProximityDevice sender, ProximityMessage message);
+
+    public sealed class ProximityDevice
+    {
+        private static ProximityDevice device = new ProximityDevice();
+        private readonly List<(string type, MessageReceivedHandler handler)> subscriptions = new List<(string, MessageReceivedHandler)>();
+
+        public static ProximityDevice GetDefault() => device;
+
+        public long SubscribeForMessage(string messageType, MessageReceivedHandler messageReceivedHandler)
+        {
+            subscriptions.Add((messageType, messageReceivedHandler));
+            return subscriptions.Count;
+        }
+
+        internal static void Reset() => device = new ProximityDevice();
+
+        /// <summary>A tag touches the phone: each subscriber to its type gets the message on a worker thread.</summary>
+        internal static void Receive(string messageType, byte[] data)
+        {
+            var message = new ProximityMessage(messageType, new ByteBuffer(data));
+            foreach (var (type, handler) in device.subscriptions.ToArray())
+                if (type == messageType)
+                {
+                    // What the handler throws reaches the app as an unhandled exception.
+                    var worker = new System.Threading.Thread(() =>
+                    {
+                        try { handler(device, message); }
+                        catch (Exception e) { System.Windows.Deployment.Current.Dispatcher.BeginInvoke(() => throw e); }
+                    });
+                    worker.Start();
+                    worker.Join();
+                }
+        }
+    }
+
+    public sealed class ProximityMessage
+    {
+        internal ProximityMessage(string messageType, IBuffer data) { MessageType = messageType; Data = data; }
+        public string MessageType { get; }
+        public IBuffer Data { get; }
+    }
+
+    internal sealed class ByteBuffer : IBuffer
+    {
+        internal ByteBuffer(byte[] bytes) { Bytes = bytes; }
+        internal byte[] Bytes { get; }
+        public uint Length => (uint)Bytes.Length;
+    }
+}
+
+namespace Windows.Storage.Streams
+{
+    public interface IBuffer
+    {
+        uint Length { get; }
+    }
+}
+
+namespace System.Runtime.InteropServices.WindowsRuntime
+{
+    public static class WindowsRuntimeBufferExtensions
+    {
+        public static byte[] ToArray(this IBuffer source) =>
+            (byte[])((global::Windows.Networking.Proximity.ByteBuffer)source).Bytes.Clone();
+    }
+}
