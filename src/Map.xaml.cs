@@ -215,7 +215,8 @@ namespace DP
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
             // AR services start each time the page is shown and are stopped again in
-            // OnNavigatedFrom.
+            // OnNavigatedFrom. The items are loaded anew each time, so the old ones go first.
+            ardisplay.ARItems.Clear();
             ardisplay.StartServices();
             base.OnNavigatedTo(e);
 
