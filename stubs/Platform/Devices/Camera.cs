@@ -10,9 +10,8 @@ namespace Microsoft.Devices
 
     public class CameraOperationCompletedEventArgs : EventArgs
     {
-        public CameraOperationCompletedEventArgs(bool succeeded, Exception exception) { Succeeded = succeeded; Exception = exception; }
+        public CameraOperationCompletedEventArgs(bool succeeded) { Succeeded = succeeded; }
         public bool Succeeded { get; }
-        public Exception Exception { get; }
     }
 
     public class PhotoCamera : IDisposable
@@ -40,7 +39,7 @@ namespace Microsoft.Devices
             var ok = InUse == null;
             if (ok) InUse = this;
             Deployment.Report(ok ? "Camera: on" : "Camera: in use");
-            Deployment.Current.Dispatcher.BeginInvoke(() => Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(ok, null)));
+            Deployment.Current.Dispatcher.BeginInvoke(() => Initialized?.Invoke(this, new CameraOperationCompletedEventArgs(ok)));
         }
 
         /// <summary>The preview, the scene centred in it on black.</summary>
@@ -58,7 +57,7 @@ namespace Microsoft.Devices
         public void Focus()
         {
             Deployment.Report("Camera: focusing");
-            Deployment.Current.Dispatcher.BeginInvoke(() => AutoFocusCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true, null)));
+            Deployment.Current.Dispatcher.BeginInvoke(() => AutoFocusCompleted?.Invoke(this, new CameraOperationCompletedEventArgs(true)));
         }
 
         public void Dispose()

@@ -36,8 +36,7 @@ namespace System.Device.Location
 
     public class GeoPosition<T>
     {
-        public GeoPosition(DateTimeOffset timestamp, T location) { Timestamp = timestamp; Location = location; }
-        public DateTimeOffset Timestamp { get; }
+        public GeoPosition(T location) { Location = location; }
         public T Location { get; }
     }
 
@@ -81,7 +80,7 @@ namespace System.Device.Location
                 if (watcher.last == null || watcher.last.IsUnknown != fix.IsUnknown)
                     watcher.StatusChanged?.Invoke(watcher, new GeoPositionStatusChangedEventArgs(fix.IsUnknown ? GeoPositionStatus.NoData : GeoPositionStatus.Ready));
                 watcher.last = fix;
-                watcher.PositionChanged?.Invoke(watcher, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(DateTimeOffset.Now, fix)));
+                watcher.PositionChanged?.Invoke(watcher, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(fix)));
             }
         }
 

@@ -27,7 +27,7 @@ namespace Windows.Networking.Proximity
         /// <summary>A tag touches the phone: each subscriber to its type gets the message on a worker thread.</summary>
         internal static void Receive(string messageType, byte[] data)
         {
-            var message = new ProximityMessage(messageType, new ByteBuffer(data));
+            var message = new ProximityMessage(new ByteBuffer(data));
             foreach (var (type, handler) in device.subscriptions.ToArray())
                 if (type == messageType)
                 {
@@ -45,8 +45,7 @@ namespace Windows.Networking.Proximity
 
     public sealed class ProximityMessage
     {
-        internal ProximityMessage(string messageType, IBuffer data) { MessageType = messageType; Data = data; }
-        public string MessageType { get; }
+        internal ProximityMessage(IBuffer data) { Data = data; }
         public IBuffer Data { get; }
     }
 
@@ -54,16 +53,12 @@ namespace Windows.Networking.Proximity
     {
         internal ByteBuffer(byte[] bytes) { Bytes = bytes; }
         internal byte[] Bytes { get; }
-        public uint Length => (uint)Bytes.Length;
     }
 }
 
 namespace Windows.Storage.Streams
 {
-    public interface IBuffer
-    {
-        uint Length { get; }
-    }
+    public interface IBuffer { }
 }
 
 namespace System.Runtime.InteropServices.WindowsRuntime

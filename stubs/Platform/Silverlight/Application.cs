@@ -99,10 +99,6 @@ namespace System.Windows.Threading
     {
         private readonly Queue<Action> queue = new Queue<Action>();
         internal readonly List<DispatcherTimer> Timers = new List<DispatcherTimer>();
-        private readonly Thread thread = Thread.CurrentThread;
-
-        public bool CheckAccess() => Thread.CurrentThread == thread;
-
         public void BeginInvoke(Action action)
         {
             lock (queue) queue.Enqueue(action);

@@ -21,23 +21,15 @@ namespace System.Windows.Navigation
 
     public class NavigationEventArgs : EventArgs
     {
-        public NavigationEventArgs(object content, Uri uri, NavigationMode mode) { Content = content; Uri = uri; NavigationMode = mode; }
-        public object Content { get; }
-        public Uri Uri { get; }
+        public NavigationEventArgs(NavigationMode mode) { NavigationMode = mode; }
         public NavigationMode NavigationMode { get; }
     }
 
-    public class NavigatingCancelEventArgs : CancelEventArgs
-    {
-        public NavigatingCancelEventArgs(Uri uri, NavigationMode mode) { Uri = uri; NavigationMode = mode; }
-        public Uri Uri { get; }
-        public NavigationMode NavigationMode { get; }
-    }
+    public class NavigatingCancelEventArgs : CancelEventArgs { }
 
     public class NavigationFailedEventArgs : EventArgs
     {
-        public NavigationFailedEventArgs(Uri uri, Exception exception) { Uri = uri; Exception = exception; }
-        public Uri Uri { get; }
+        public NavigationFailedEventArgs(Exception exception) { Exception = exception; }
         public Exception Exception { get; }
         public bool Handled { get; set; }
     }
@@ -64,7 +56,6 @@ namespace System.Windows.Navigation
         internal NavigationService(Microsoft.Phone.Controls.PhoneApplicationFrame frame) { this.frame = frame; }
         public bool CanGoBack => frame.CanGoBack;
         public bool Navigate(Uri source) => frame.Navigate(source);
-        public void GoBack() => frame.GoBack();
     }
 }
 
@@ -112,17 +103,17 @@ namespace Microsoft.Phone.Controls
             var entry = mode == NavigationMode.Back ? backStack.Peek() : null;
             var uri = entry?.Source ?? UriMapper?.MapUri(source) ?? source;
             var old = Content as PhoneApplicationPage;
-            old?.OnNavigatingFrom(new NavigatingCancelEventArgs(uri, mode));
+            old?.OnNavigatingFrom(new NavigatingCancelEventArgs());
             var page = entry?.Page ?? CreatePage(uri);
             if (page == null) return;
             if (entry != null) backStack.Pop();
-            old?.OnNavigatedFrom(new NavigationEventArgs(page, uri, mode));
+            old?.OnNavigatedFrom(new NavigationEventArgs(mode));
             if (old != null && mode == NavigationMode.New) backStack.Push(new JournalEntry(CurrentSource, old));
             Content = page;
             CurrentSource = uri;
             page.NavigationService = new NavigationService(this);
             if (entry == null) page.NavigationContext = new NavigationContext(Query(uri));
-            var args = new NavigationEventArgs(page, uri, mode);
+            var args = new NavigationEventArgs(mode);
             page.OnNavigatedTo(args);
             Navigated?.Invoke(this, args);
             page.RaiseLoaded();
@@ -135,7 +126,7 @@ namespace Microsoft.Phone.Controls
             var markup = XamlLoader.ReadMarkup(app, uri.OriginalString.Split('?')[0]);
             if (markup != null)
                 return (PhoneApplicationPage)Activator.CreateInstance(app.GetType(XamlLoader.ClassOf(markup)));
-            var args = new NavigationFailedEventArgs(uri, new InvalidOperationException("No page at " + uri));
+            var args = new NavigationFailedEventArgs(new InvalidOperationException("No page at " + uri));
             NavigationFailed?.Invoke(this, args);
             if (!args.Handled) throw args.Exception;
             return null;
