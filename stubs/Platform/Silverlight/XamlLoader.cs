@@ -120,7 +120,10 @@ namespace System.Windows
             {
                 case System.Windows.Controls.Panel panel: panel.Children.Add((UIElement)value); break;
                 case System.Windows.Controls.Border border: border.Child = (UIElement)value; break;
-                case System.Windows.Controls.ItemsControl items: items.Items.Add(value); break;
+                case System.Windows.Controls.ItemsControl items:
+                    items.Items.Add(value);
+                    if (value is UIElement element) element.Parent = items;
+                    break;
                 case System.Windows.Controls.ContentControl control: control.Content = value; break;
                 case Microsoft.Phone.Shell.ApplicationBar bar: bar.Buttons.Add(value); break;
                 default: throw new InvalidOperationException($"{target.GetType().Name} takes no content");
