@@ -270,14 +270,8 @@ namespace System.Windows.Media
 
     public class VideoBrush : Brush
     {
-        internal Microsoft.Devices.PhotoCamera Source { get; private set; }
-
         // The brush shows the camera's preview; setting it as the source starts the camera.
-        public void SetSource(Microsoft.Devices.PhotoCamera camera)
-        {
-            Source = camera;
-            camera.Start();
-        }
+        public void SetSource(Microsoft.Devices.PhotoCamera camera) => camera.Start();
     }
 
     public class CompositeTransform { }
