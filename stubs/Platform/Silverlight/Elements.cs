@@ -105,10 +105,14 @@ namespace System.Windows.Markup
 {
     public class XmlLanguage
     {
-        private XmlLanguage(string tag) { IetfLanguageTag = tag; }
-        public string IetfLanguageTag { get; }
-        public static XmlLanguage GetLanguage(string ietfLanguageTag) =>
-            new XmlLanguage(System.Globalization.CultureInfo.GetCultureInfo(ietfLanguageTag).Name);
+        private XmlLanguage() { }
+
+        // A tag that names no language throws, as on the phone.
+        public static XmlLanguage GetLanguage(string ietfLanguageTag)
+        {
+            System.Globalization.CultureInfo.GetCultureInfo(ietfLanguageTag);
+            return new XmlLanguage();
+        }
     }
 }
 
