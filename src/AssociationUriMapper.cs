@@ -22,12 +22,12 @@ namespace DP
                 {
                     // Get the surface URI from the main URI.
                     int index = incomingURI.IndexOf("geo:") + 4;
-                    // Everything after the first "geo:" is passed on as it is; for example
-                    // "/geo:47.6;-122.1;XYZ" becomes "/Map.xaml?geo=47.6;-122.1;XYZ".
+                    // Everything after the first "geo:" is passed on escaped, so the map gets it as it
+                    // is; for example "/geo:47.6;-122.1;XYZ" gives the map "47.6;-122.1;XYZ".
                     String geoSource = incomingURI.Substring(index);
 
                     // Build the rest of the redirection.
-                    return new Uri("/Map.xaml?geo=" + geoSource, UriKind.Relative);
+                    return new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(geoSource), UriKind.Relative);
 
                 }
             }

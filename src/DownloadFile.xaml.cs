@@ -19,6 +19,7 @@ namespace DP
         private const String Technicke = "technicke.gpx";
         private int pocet;
         private int akt;
+        private int chyby;
 
         public DownloadFile()
         {
@@ -31,10 +32,12 @@ namespace DP
         /// <param name="es"></param>
         private void Stahnout_Click(object sender, RoutedEventArgs es)
         {
-            // Both counters start again on each press; the final message appears only when akt
-            // reaches pocet.
+            // The counters and the list start again on each press; the final message appears only
+            // when akt reaches pocet.
             pocet = 0;
             akt = 0;
+            chyby = 0;
+            vypis = "Staženy soubory: \n";
 
             // Every selected file is counted before any download starts, so a fast completion
             // cannot reach pocet too early.
@@ -108,8 +111,8 @@ namespace DP
 
             //dostaví progressbar v případe že je stažen soubor který je menší nez byl uhlášen
             Progress.Value = Progress.Maximum;
-            // A failed download still raises akt, so pocet == akt is never reached on the success
-            // branch and no summary is shown.
+            // A failed download raises akt too, so the summary below comes after the last file
+            // whichever way it ended; "Staženo!" only when none failed.
             if (e.Error == null)
             {
                 //uloží se stažený stream do souboru jako .gpx
@@ -117,18 +120,19 @@ namespace DP
                 // The downloaded names are appended in completion order, not in the order they
                 // were requested.
                 vypis += (String)e.UserState + "\n";
-
-                //po stažení všech vybraných souborů zobrazí výpis
-                if (pocet == akt)
-                {
-                    MessageBox.Show(vypis);
-                    textVypis.Text = "Staženo!";
-                }
             }
             //v případě chyby je zobrazena chyba
             else
             {
+                chyby++;
                 textVypis.Text = "Nastala chyba běham stahování.";
+            }
+            //po stažení všech vybraných souborů zobrazí výpis
+            if (pocet == akt && chyby < pocet)
+            {
+                MessageBox.Show(vypis);
+                if (chyby == 0)
+                    textVypis.Text = "Staženo!";
             }
         }
         #endregion
@@ -161,10 +165,11 @@ namespace DP
         protected override void OnBackKeyPress(System.ComponentModel.CancelEventArgs e)
         {
             // The back key opens the map page as a new navigation, and the default back navigation
-            // is not cancelled.
+            // is cancelled.
             if (NavigationService.CanGoBack)
             {
                 this.NavigationService.Navigate(new Uri("/Map.xaml", UriKind.Relative));
+                e.Cancel = true;
             }
         }
     }

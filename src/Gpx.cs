@@ -63,7 +63,7 @@ namespace DP
             }
             List<ARItemDesc> seznam = new List<ARItemDesc>();
             //isolatedstorage je místo uložiště dat
-            IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication();
+            using IsolatedStorageFile fs = IsolatedStorageFile.GetUserStoreForApplication();
 
             //pokud neexistuje tak vrátí null
             if (!(fs.FileExists(gpx)))

@@ -175,9 +175,10 @@ namespace DP
             else
             {
                 loc = new GeoCoordinate(e.Position.Location.Latitude, e.Position.Location.Longitude);
-                // myLocationOverlay is created only in overheadMap_Loaded, so a position that
-                // arrives before the map has loaded finds it still null.
-                myLocationOverlay.GeoCoordinate = loc;
+                // myLocationOverlay is created only in overheadMap_Loaded; a position that arrives
+                // before the map has loaded is kept in loc, where overheadMap_Loaded places the dot.
+                if (myLocationOverlay != null)
+                    myLocationOverlay.GeoCoordinate = loc;
             }
         }
 
@@ -209,15 +210,18 @@ namespace DP
             myLocationOverlay.GeoCoordinate = loc;
             MapLayer myLocationLayer = new MapLayer();
             myLocationLayer.Add(myLocationOverlay);
+            // Loaded comes again each time the page is shown, so the old layer goes first.
+            overheadMap.Map.Layers.Clear();
             overheadMap.Map.Layers.Add(myLocationLayer);
         }
         //Metoda statrující aplikaci - ta začne "poslouchat" co nám posílá QR nebo NFC
         protected override void OnNavigatedTo(NavigationEventArgs e)
         {
-            // AR services start each time the page is shown and are stopped again in
-            // OnNavigatedFrom. The items are loaded anew each time, so the old ones go first.
+            // AR services and the watcher start each time the page is shown and are stopped again
+            // in OnNavigatedFrom. The items are loaded anew each time, so the old ones go first.
             ardisplay.ARItems.Clear();
             ardisplay.StartServices();
+            watcher.Start();
             base.OnNavigatedTo(e);
 
             //obsluha od dalších aplikací
@@ -323,8 +327,9 @@ namespace DP
             if (this.NavigationService.CanGoBack)
             {
                 // Going to MainPage explicitly adds a new entry rather than popping the stack. The
-                // event is not cancelled, so the default back action still runs as well.
+                // event is cancelled, so the default back action does not run beside it.
                 this.NavigationService.Navigate(new Uri("/MainPage.xaml", UriKind.Relative));
+                e.Cancel = true;
             }
         }
 

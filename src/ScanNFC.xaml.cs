@@ -15,6 +15,7 @@ namespace DP
     public partial class ScanNFC : PhoneApplicationPage
     {
         private ProximityDevice device;
+        private long subscription;
 
         //Vytvoření ovládacího prvku - čtečka NFC 
         public ScanNFC()
@@ -31,9 +32,10 @@ namespace DP
                 device = Windows.Networking.Proximity.ProximityDevice.GetDefault();
                 if (device != null)
                 {
-                    // The subscription is made only once; the device stays null on phones without
-                    // NFC, and then nothing is subscribed.
-                    device.SubscribeForMessage("NDEF", NDEFHandler);
+                    // The subscription is made each time the page is shown and ended in
+                    // OnNavigatedFrom; the device stays null on phones without NFC, and then
+                    // nothing is subscribed.
+                    subscription = device.SubscribeForMessage("NDEF", NDEFHandler);
                 }
             }
         }
@@ -69,7 +71,17 @@ namespace DP
                 r=r+ "NFC error"; }
             }
             //předání souřadnic do A.R.P.
-             Dispatcher.BeginInvoke(() => NavigationService.Navigate(new Uri("/Map.xaml?geo=" + r, UriKind.Relative)));
+             Dispatcher.BeginInvoke(() => NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(r), UriKind.Relative)));
+        }
+        // Ukončení čtečky NFC při opuštění obrazovky
+        protected override void OnNavigatedFrom(NavigationEventArgs e)
+        {
+            if (device != null)
+            {
+                device.StopSubscribingForMessage(subscription);
+                device = null;
+            }
+            base.OnNavigatedFrom(e);
         }
         private void BackButton_Click(object sender, EventArgs e)
         { this.NavigationService.Navigate(new Uri("/Map.xaml", UriKind.Relative)); }

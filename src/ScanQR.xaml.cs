@@ -128,7 +128,7 @@ namespace DP
                 tbBarcodeType.Text = obj.BarcodeFormat.ToString();
                 tbBarcodeData.Text = obj.Text;
                 //pošle souřadnice do A.R.P.
-                NavigationService.Navigate(new Uri("/Map.xaml?geo=" + obj.Text, UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(obj.Text), UriKind.Relative));
             }
         }
 

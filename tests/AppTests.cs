@@ -51,12 +51,12 @@ namespace DP.Tests
         public void AGeoLinkOpensTheMapAtThatPlace()
         {
             var phone = new TestPhone("geo:50.0833,14.4167");
-            Assert.Contains("=== Map  /Map.xaml?geo=50.0833,14.4167", phone.Screen);
+            Assert.Contains("=== Map  /Map.xaml?geo=50.0833%2C14.4167", phone.Screen);
             Assert.Contains("centre 50.0833, 14.4167, zoom 17, overlays: 20x20 dot #FF0000FF at 50.0833, 14.4167", phone.Do("tap Mapa"));
         }
 
         [Theory]
-        [InlineData("/Protocol?encodedLaunchUri=geo%3A50.1%2C14.4", "/Map.xaml?geo=50.1,14.4")]
+        [InlineData("/Protocol?encodedLaunchUri=geo%3A50.1%2C14.4", "/Map.xaml?geo=50.1%2C14.4")]
         [InlineData("/Seznam.xaml", "/Seznam.xaml")]
         public void TheUriMapperSendsGeoLinksToTheMapAndLeavesOthers(string uri, string mapped)
         {

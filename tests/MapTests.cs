@@ -47,13 +47,15 @@ namespace DP.Tests
         [InlineData("Nastavení", "=== Settings")]
         [InlineData("QR kód", "=== ScanQR")]
         [InlineData("NFC tag", "=== ScanNFC")]
-        public void TheAppBarOpensItsPagesAndBackShowsEachPointOnce(string item, string shown)
+        public void TheAppBarOpensItsPagesAndBackShowsEachPointOnceAndFollowsTheLocation(string item, string shown)
         {
             var phone = MapWithMainPoints();
             Assert.Contains(shown, phone.Do("tap " + item));
             var screen = phone.Do("back");
             Assert.Contains("6 items", screen);
             Assert.Single(Regex.Matches(screen, "Pavilon goril"));
+            phone.Do("tap Mapa");
+            Assert.Matches("overlays: 20x20 dot #FF0000FF at 50.07, 14.43\r?\n", phone.Do("gps 50.0700 14.4300"));
         }
 
         [Theory]

@@ -12,7 +12,7 @@ namespace DP.Tests
         {
             var phone = new TestPhone();
             Assert.Contains("=== ScanNFC", phone.Do("tap Skenovat kód", "tap NFC"));
-            Assert.Contains("=== Map  /Map.xaml?geo=50.0833,14.4167", phone.Do("nfc " + GeoTag));
+            Assert.Contains("=== Map  /Map.xaml?geo=50.0833%2C14.4167", phone.Do("nfc " + GeoTag));
             Assert.Contains("centre 50.0833, 14.4167", phone.Do("tap Mapa"));
 
             phone.Do("tap NFC tag");
@@ -20,8 +20,11 @@ namespace DP.Tests
             Assert.Contains("MessageBox: Neznámý typ/formát NFC tagu\nMessageBox: Chybný kód", screen.Replace("\r", ""));
             phone.Do("tap NFC tag");
             Assert.Contains("=== Map  /Map.xaml", phone.Do("tap Zpět"));
+            // Pages left behind read no more tags; shown again, the page reads them again.
+            Assert.DoesNotContain("geo=", phone.Do("nfc " + GeoTag));
             phone.Do("tap NFC tag");
             Assert.Contains("=== Settings", phone.Do("tap Nastavení"));
+            Assert.Contains("=== Map  /Map.xaml?geo=50.0833%2C14.4167", phone.Do("back", "nfc " + GeoTag));
         }
 
         [Fact]
@@ -48,7 +51,7 @@ namespace DP.Tests
             var screen = phone.Do("camera " + Path.Combine(AppContextDirectory(), "stubs", "Phone", "qr-geo.pgm"), "wait 400");
             Assert.Contains("Vibrates 100 ms", screen);
             Assert.Contains("Camera: off", screen);
-            Assert.Contains("=== Map  /Map.xaml?geo=50.0833,14.4167", screen);
+            Assert.Contains("=== Map  /Map.xaml?geo=50.0833%2C14.4167", screen);
             Assert.Contains("centre 50.0833, 14.4167", phone.Do("tap Mapa"));
         }
 

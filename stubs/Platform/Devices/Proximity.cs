@@ -12,15 +12,18 @@ namespace Windows.Networking.Proximity
     public sealed class ProximityDevice
     {
         private static ProximityDevice device = new ProximityDevice();
-        private readonly List<(string type, MessageReceivedHandler handler)> subscriptions = new List<(string, MessageReceivedHandler)>();
+        private readonly Dictionary<long, (string type, MessageReceivedHandler handler)> subscriptions = new Dictionary<long, (string, MessageReceivedHandler)>();
+        private long lastId;
 
         public static ProximityDevice GetDefault() => device;
 
         public long SubscribeForMessage(string messageType, MessageReceivedHandler messageReceivedHandler)
         {
-            subscriptions.Add((messageType, messageReceivedHandler));
-            return subscriptions.Count;
+            subscriptions.Add(++lastId, (messageType, messageReceivedHandler));
+            return lastId;
         }
+
+        public void StopSubscribingForMessage(long subscriptionId) => subscriptions.Remove(subscriptionId);
 
         internal static void Reset() => device = new ProximityDevice();
 
@@ -28,7 +31,7 @@ namespace Windows.Networking.Proximity
         internal static void Receive(string messageType, byte[] data)
         {
             var message = new ProximityMessage(new ByteBuffer(data));
-            foreach (var (type, handler) in device.subscriptions.ToArray())
+            foreach (var (type, handler) in new List<(string, MessageReceivedHandler)>(device.subscriptions.Values))
                 if (type == messageType)
                 {
                     // What the handler throws reaches the app as an unhandled exception.
