@@ -93,8 +93,8 @@ namespace DP
                         string desc = wptdata.Element("desc").Value;
 
                         //naplní souřadnice
-                        double x = double.Parse(wptdata.Attribute("lat").Value, CultureInfo.InvariantCulture);
-                        double y = double.Parse(wptdata.Attribute("lon").Value, CultureInfo.InvariantCulture);
+                        double lat = double.Parse(wptdata.Attribute("lat").Value, CultureInfo.InvariantCulture);
+                        double lon = double.Parse(wptdata.Attribute("lon").Value, CultureInfo.InvariantCulture);
                         // The id is parsed, so a missing or non-numeric id still fails the load
                         // even though the value is never stored.
                         int id = int.Parse(wptdata.Element("id").Value);
@@ -103,19 +103,19 @@ namespace DP
                         Uri uriImageSource = new Uri(wptdata.Element("image").Value, UriKind.Relative);
                         BitmapImage image = new BitmapImage(uriImageSource);
                         //založení instance třídy item a naplnění 
-                        ARItemDesc Item111 = new ARItemDesc
+                        ARItemDesc item = new ARItemDesc
                         {
                             GeoLocation = new GeoCoordinate
                             {
-                                Latitude = x,
-                                Longitude = y
+                                Latitude = lat,
+                                Longitude = lon
                             },
                             Content = name,
                             Popis = desc,
                             Image = image
                         };
                         //přidání informace do seznamu
-                        seznam.Add(Item111);
+                        seznam.Add(item);
                     }
                     return seznam;
                 }
@@ -134,9 +134,6 @@ namespace DP
         /// <returns></returns>
         public static bool SaveGpx(Stream mystr, string fileName)
         {
-            // The reader is never used; the copy reads mystr directly.
-            StreamReader reader = new StreamReader(mystr);
-
             using (IsolatedStorageFile oFile = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 if ((oFile.FileExists(fileName)))
