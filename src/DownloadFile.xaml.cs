@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using Microsoft.Phone.Controls;
 using System.IO;
 using System.IO.IsolatedStorage;
-using System.Threading.Tasks;
 using System.ComponentModel;
 
 
@@ -72,9 +71,8 @@ namespace DP
         /// <param name="name">cesta souboru</param>
         private void Download(Uri url, string name)
         {
-            var tcs = new TaskCompletionSource<Stream>();
             WebClient wc = new WebClient();
-            wc.DownloadProgressChanged += wcchange;
+            wc.DownloadProgressChanged += webClient_DownloadProgressChanged;
             wc.OpenReadCompleted += webClient_OpenReadCompleted;
             // The file name goes in as UserState, so the completion handler knows which file to
             // save under.
@@ -86,17 +84,14 @@ namespace DP
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void wcchange(object sender, DownloadProgressChangedEventArgs e)
+        private void webClient_DownloadProgressChanged(object sender, DownloadProgressChangedEventArgs e)
         {
             // Downloads run at the same time and share this one bar, so it shows whichever file
             // reported most recently.
             Progress.Value = e.BytesReceived;
             Progress.Maximum = e.TotalBytesToReceive;
-            // The casts to int overflow for files over 2 GB. TotalBytesToReceive can be -1 when
-            // the server sends no length.
-            int d = (int)e.BytesReceived;
-            int l = (int)e.TotalBytesToReceive;
-            textVypis.Text = "Staženo: " + d + "B / z: " + l.ToString()+"B";
+            // TotalBytesToReceive can be -1 when the server sends no length.
+            textVypis.Text = "Staženo: " + e.BytesReceived + "B / z: " + e.TotalBytesToReceive + "B";
         }
         /// <summary>
         /// eventa která se vývolá při stažení souboru
@@ -143,9 +138,6 @@ namespace DP
         /// <param name="fileName"></param>
         private void save(Stream mystr, string fileName)
         {
-            // The reader is never used; the copy reads mystr directly.
-            StreamReader reader = new StreamReader(mystr);
-
             using (IsolatedStorageFile oFile = IsolatedStorageFile.GetUserStoreForApplication())
             {
                 // Any old file is deleted first, so a failed copy leaves no file rather than a
