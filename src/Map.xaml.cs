@@ -238,17 +238,16 @@ namespace DP
                 try
                 {
                     // Expects "lat,lon" with a '.' decimal point, for example "50.1166,14.4112"
-                    // gives r = 50.1166 and x = 14.4112. With no comma, k is -1 and Substring
+                    // gives lat = 50.1166 and lon = 14.4112. With no comma, k is -1 and Substring
                     // throws, which lands in the catch block.
                     int k = paramValue.IndexOf(",");
-                    String Text2=paramValue.Substring(0,k);
-                    Double r = Double.Parse(Text2,CultureInfo.InvariantCulture);
-                    double x = Double.Parse(paramValue.Substring(k+1),CultureInfo.InvariantCulture);
+                    Double lat = Double.Parse(paramValue.Substring(0,k),CultureInfo.InvariantCulture);
+                    double lon = Double.Parse(paramValue.Substring(k+1),CultureInfo.InvariantCulture);
                     // Latitude is limited to ±85 rather than ±90. Any value outside the range is
                     // treated like a parse failure.
-                    if(r>85||r<-85||x>180||x<-180)
+                    if(lat>85||lat<-85||lon>180||lon<-180)
                     {throw new System.Exception();}
-                    loc = new GeoCoordinate(r,x);
+                    loc = new GeoCoordinate(lat,lon);
                 }
                 catch (Exception )
                 {
@@ -309,7 +308,7 @@ namespace DP
         /// Opens the detail panel for the tapped item. The sender's DataContext is the ARItemDesc
         /// bound in the item template.
         /// </summary>
-        private void MouseButtonEventHandler(object sender, EventArgs e)
+        private void ARItem_MouseLeftButtonUp(object sender, EventArgs e)
         {
             FrameworkElement element = (FrameworkElement)sender;
             ARItemDesc poi = (ARItemDesc)element.DataContext;
