@@ -21,11 +21,11 @@ namespace DP
         public ScanNFC()
         {
             InitializeComponent();
-            this.Loaded += MainPage_Loaded;
+            this.Loaded += ScanNFC_Loaded;
         }
 
         // Spuštění čtečky NFC, při startu obrazovky aplikace
-        private void MainPage_Loaded(object sender, RoutedEventArgs e)
+        private void ScanNFC_Loaded(object sender, RoutedEventArgs e)
         {
             if (device == null)
             {
@@ -50,7 +50,7 @@ namespace DP
             //NDEF záznam obsahující URI
             var ndef = NdefLibrary.Ndef.NdefMessage.FromByteArray(raw);
             //string pro zpracování úspěšně ověřeného NFC tagu
-            String r="";
+            String geo="";
             // pokud v datagramu nalezne NDEF záznam do zpracuje, pokud je v záznamu URI, zpracuje dál
             foreach (NdefRecord rec in ndef)
             {
@@ -63,15 +63,15 @@ namespace DP
                     // separator, so a tag holding several records yields the URIs joined end to end.
                     NdefUriRecord urirec = new NdefUriRecord(rec);
                     //uložení adresy
-                    r = r + urirec.Uri;
+                    geo = geo + urirec.Uri;
                 }
                 else { 
                 // A record that is not a URI appends the literal "NFC error". Map recognises that
                 // marker only when it is the entire value.
-                r=r+ "NFC error"; }
+                geo=geo+ "NFC error"; }
             }
             //předání souřadnic do A.R.P.
-             Dispatcher.BeginInvoke(() => NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(r), UriKind.Relative)));
+             Dispatcher.BeginInvoke(() => NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(geo), UriKind.Relative)));
         }
         // Ukončení čtečky NFC při opuštění obrazovky
         protected override void OnNavigatedFrom(NavigationEventArgs e)

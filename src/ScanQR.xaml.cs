@@ -118,17 +118,17 @@ namespace DP
         /// <summary>
         /// The same text is ignored on a repeat scan, so one code held in view navigates only once.
         /// </summary>
-        private void BcReaderResultFound(ZXing.Result obj)
+        private void BcReaderResultFound(ZXing.Result result)
         {
             //Test výsledku ve čtečce - vracení textu
-            if (!obj.Text.Equals(tbBarcodeData.Text))
+            if (!result.Text.Equals(tbBarcodeData.Text))
             {
                 //Po ostvření souřadnic mapy jako text, aplikace spustí vibraci
                 Microsoft.Devices.VibrateController.Default.Start(TimeSpan.FromMilliseconds(100));
-                tbBarcodeType.Text = obj.BarcodeFormat.ToString();
-                tbBarcodeData.Text = obj.Text;
+                tbBarcodeType.Text = result.BarcodeFormat.ToString();
+                tbBarcodeData.Text = result.Text;
                 //pošle souřadnice do A.R.P.
-                NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(obj.Text), UriKind.Relative));
+                NavigationService.Navigate(new Uri("/Map.xaml?geo=" + Uri.EscapeDataString(result.Text), UriKind.Relative));
             }
         }
 

@@ -32,21 +32,21 @@ namespace DP
             // Categories 1, 2 and 3 fill the three pivot lists in order: Hlavní, Vedlejší,
             // Technické. The items are grouped by their Content string under the current UI
             // culture.
-            List<Gpx> gpx = Gpx.CreateGroups(1, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
-            List<Gpx> gpx1 = Gpx.CreateGroups(2, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
-            List<Gpx> gpx2 = Gpx.CreateGroups(3, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
+            List<Gpx> hlavni = Gpx.CreateGroups(1, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
+            List<Gpx> vedlejsi = Gpx.CreateGroups(2, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
+            List<Gpx> technicke = Gpx.CreateGroups(3, System.Threading.Thread.CurrentThread.CurrentUICulture, (s) => (string)s.Content, true);
 
             // If any one category returns null, no list is filled and the user is asked to
             // download, even if the other two categories have data.
-            if (gpx == null || gpx1 == null || gpx2 == null)
+            if (hlavni == null || vedlejsi == null || technicke == null)
             {
                 Message();
             }
             else
             {
-                longListSelectorState.ItemsSource = gpx;
-                longListSelectorState2.ItemsSource = gpx1;
-                longListSelectorState3.ItemsSource = gpx2;
+                longListSelectorState.ItemsSource = hlavni;
+                longListSelectorState2.ItemsSource = vedlejsi;
+                longListSelectorState3.ItemsSource = technicke;
             }
         }
 
@@ -54,7 +54,7 @@ namespace DP
         private void Message()
         {
 
-            CustomMessageBox back = new CustomMessageBox
+            CustomMessageBox messageBox = new CustomMessageBox
             {
                 Caption = "Stáhnout požadované body?",
                 Message = "Chcete stáhnout požadované body? Volba 'Ne' přesměruje na hlavní stránku aplikace.",
@@ -62,7 +62,7 @@ namespace DP
                 RightButtonContent = "Ne"
 
             };
-            back.Dismissed += (s1, e1) =>
+            messageBox.Dismissed += (s1, e1) =>
             {
                 switch (e1.Result)
                 {
@@ -86,7 +86,7 @@ namespace DP
                 }
             };
 
-            back.Show();
+            messageBox.Show();
         }
 
         private void TextBlock_Tap(object sender, System.Windows.Input.GestureEventArgs e)
