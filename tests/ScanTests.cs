@@ -48,7 +48,7 @@ namespace DP.Tests
         {
             var phone = new TestPhone();
             Assert.Contains("Camera: on", phone.Do("tap Skenovat kód", "tap QR"));
-            var screen = phone.Do("camera " + Path.Combine(AppContextDirectory(), "stubs", "Phone", "qr-geo.pgm"), "wait 400");
+            var screen = phone.Do("camera " + Path.Combine(ProjectRoot(), "stubs", "Phone", "qr-geo.pgm"), "wait 400");
             Assert.Contains("Vibrates 100 ms", screen);
             Assert.Contains("Camera: off", screen);
             Assert.Contains("=== Map  /Map.xaml?geo=50.0833%2C14.4167", screen);
@@ -72,7 +72,7 @@ namespace DP.Tests
             Assert.Contains("=== Map  /Map.xaml?geo=hello", screen);
         }
 
-        private static string AppContextDirectory()
+        private static string ProjectRoot()
         {
             var directory = new DirectoryInfo(System.AppContext.BaseDirectory);
             while (!Directory.Exists(Path.Combine(directory.FullName, "stubs"))) directory = directory.Parent;
